@@ -6,10 +6,8 @@ namespace PARTLibClient
 {
 	
 	/// <summary>
-	/// Embedded interop type: the Guid and the DispIds must match the registered COM interface
-	/// exactly.
+	/// Interop type: the Guid and the DispIds must match the registered COM interface exactly.
 	/// </summary>
-	[TypeIdentifier]
 	[Guid("88A0BF34-9F81-4BAA-87A4-E3E378333658")]
 	[ComImport()]
 	public interface IPARTLibProvider : BOSimple.IBOSimpleProvider
