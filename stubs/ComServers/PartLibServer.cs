@@ -21,7 +21,7 @@ namespace ComServers
             try
             {
                 catalogue = XElement.Load(Environment.GetEnvironmentVariable("PARTLIB_CATALOGUE") ??
-                    Path.Combine(Path.GetDirectoryName(typeof(PartLibServer).Assembly.Location), "partlib.xml"));
+                    Path.Combine(Path.GetDirectoryName(new Uri(typeof(PartLibServer).Assembly.CodeBase).LocalPath), "partlib.xml"));
                 return 0;
             }
             catch (Exception e)

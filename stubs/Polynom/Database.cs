@@ -18,7 +18,7 @@ namespace PolynomStandIn
 
         public static Database Current => current ?? (current = Load(
             Environment.GetEnvironmentVariable("POLYNOM_DATABASE") ??
-            Path.Combine(Path.GetDirectoryName(typeof(Database).Assembly.Location), "polynom.xml")));
+            Path.Combine(Path.GetDirectoryName(new Uri(typeof(Database).Assembly.CodeBase).LocalPath), "polynom.xml")));
 
         public string DisplayName { get; set; }
         public List<Role> Roles { get; private set; }
