@@ -96,7 +96,7 @@ namespace Ascon.Polynom.Login
             if (string.IsNullOrEmpty(login))
                 return false;
             Console.Write("Password: ");
-            session = OpenDefaultSession(false, login, Console.ReadLine(), out connectionInfo, options: SessionOptions.None);
+            session = OpenDefaultSession(false, login, Console.ReadLine(), out connectionInfo, SessionOptions.None);
             SignIns[clientId] = (Session)session;
             return true;
         }
