@@ -56,15 +56,16 @@ namespace PolynomEquipment.Tests
             var target = SampleElement("Импорт", "Болт М8х30 ГОСТ 7798-70");
             var session = PolynomConnection.Default.ActiveSession;
             PolynomFuncs.ExportElement(".", "source.xml", source);
+            var exported = Read<PolinomElement>("source.xml").Properties;
 
-            foreach (var property in Read<PolinomElement>("source.xml").Properties)
+            foreach (var property in exported)
             {
                 var definition = source.Properties.Single(p => p.Definition.Code == property.Definition.Code).Definition;
                 Assert.NotNull(property.Value.SetValue(definition, target, session));
             }
 
             PolynomFuncs.ExportElement(".", "target.xml", target);
-            var expected = Read<PolinomElement>("source.xml").Properties.ToDictionary(p => p.Definition.Code, p => Xml(p.Value));
+            var expected = exported.ToDictionary(p => p.Definition.Code, p => Xml(p.Value));
             var actual = Read<PolinomElement>("target.xml").Properties.ToDictionary(p => p.Definition.Code, p => Xml(p.Value));
             Assert.Equal(expected.OrderBy(p => p.Key), actual.OrderBy(p => p.Key));
         }
