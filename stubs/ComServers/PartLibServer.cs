@@ -59,12 +59,21 @@ namespace ComServers
     class Items : plFolderCollection, plClassCollection, plPartCollection
     {
         readonly List<object> items;
-        public Items(IEnumerable<object> items) { this.items = items.ToList(); }
+        readonly Action<object> taken;
+        public Items(IEnumerable<object> items, Action<object> taken = null)
+        {
+            this.items = items.ToList();
+            this.taken = taken;
+        }
 
         public int Count() => items.Count;
         public plFolder Folder(int index) => (plFolder)items[index];
         public plClass plClass(int index) => (plClass)items[index];
-        public plPart plPart(int index) => (plPart)items[index];
+        public plPart plPart(int index)
+        {
+            taken?.Invoke(items[index]);
+            return (plPart)items[index];
+        }
     }
 
     class Folder : plFolder
@@ -108,7 +117,9 @@ namespace ComServers
         public plParamGrid GetPresentationPG() => Get("Presentation");
         public plParamGrid GetMaterialsPG() => Get("Materials");
         public plParamGrid GetCoveringsPG() => Get("Coverings");
-        public plPartCollection GetRestrictiveList() => new Items(parts.Where(p => p.IsInRestrictiveList()));
+        /// <summary>Taking a part from the list selects its row in the geometry grid.</summary>
+        public plPartCollection GetRestrictiveList() =>
+            new Items(parts.Where(p => p.IsInRestrictiveList()), p => Get("Geom")?.SelectRow(((Part)p).Row));
         public plPart plPart() => parts.FirstOrDefault(p => p.Row == Get("Geom")?.Selected);
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the COM object "Polynom.BOSimpleProvider" over the stubs/Polynom database. Select
 // stands in for the selection dialog: it lists the elements with their locations on the console and
-// reads the number of the pick from standard input; an empty line or the end of input cancels.
+// reads the number of the pick from standard input, asking again for any other line; an empty line
+// or the end of input cancels.
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -24,12 +25,18 @@ namespace ComServers
             var elements = database.AllElements().ToList();
             for (int i = 0; i < elements.Count; i++)
                 Console.WriteLine($"{i + 1}. {elements[i].Key}");
-            Console.Write("Select: ");
-            var line = Console.ReadLine();
-            if (string.IsNullOrEmpty(line))
-                return false;
-            location = elements[int.Parse(line) - 1].Key;
-            return true;
+            while (true)
+            {
+                Console.Write("Select: ");
+                var line = Console.ReadLine();
+                if (string.IsNullOrEmpty(line))
+                    return false;
+                if (int.TryParse(line, out var number) && number >= 1 && number <= elements.Count)
+                {
+                    location = elements[number - 1].Key;
+                    return true;
+                }
+            }
         }
 
         /// <summary>A location is the element's path from its reference; its uid is the element's id.</summary>

@@ -15,7 +15,7 @@ namespace PolynomEquipment.Tests
         {
             string location = null;
 
-            var listing = Console("2\n", () => location = Funcs.SelectFromPolynom());
+            var listing = Console("7\n2\n", () => location = Funcs.SelectFromPolynom());
             Assert.Equal(Washer, location);
             Assert.Contains("2. " + Washer, listing);
 
@@ -57,6 +57,8 @@ namespace PolynomEquipment.Tests
 
             var nuts = Read<GroupElements<PartLibElement>>(Path.Combine(@"out\Крепежные изделия\Гайки", "Гайка ГОСТ 5915-70.xml"));
             Assert.Equal(new[] { "Гайка М6-6H.5 ГОСТ 5915-70", "Гайка М8-6H.5 ГОСТ 5915-70" }, nuts.Elements.Select(e => e.Name));
+            Assert.Equal(new double?[] { 6, 8 }, nuts.Elements.Select(e =>
+                ((DoubleValue)e.Properties.Single(p => p.Definition.Code == "@d").Value.ValueData).Value));
             Assert.False(Directory.Exists(@"out\Крепежные изделия"));
         }
 
