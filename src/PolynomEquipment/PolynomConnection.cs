@@ -97,8 +97,9 @@ namespace PolynomEquipment
         }
 
         /// <summary>
-        /// Only State and ActiveSession change here: ActiveUser stays the guest, no event is
-        /// raised, errors are swallowed, and Default returns early if a session already exists.
+        /// Only State, StateDescription and ActiveSession change here: ActiveUser stays the guest,
+        /// no event is raised, an error is kept as the description, and Default returns early if a
+        /// session already exists.
         /// </summary>
         public void OpenUsingSystemAutentification()
         {
@@ -116,8 +117,10 @@ namespace PolynomEquipment
                         API.SessionOptions.None);
                 this.State = PolynomConnectionState.Active;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.State = PolynomConnectionState.Closed;
+                this.StateDescription = ex.Message;
             }
         }
 
@@ -144,7 +147,7 @@ namespace PolynomEquipment
                     this.ClientId = clientId;
                     this.ActiveUser = new RealPolynomUser(ActiveSession.SecurityManager.CurrentUser);
                     // SetActiveRole throws if no wrapped role matches the selected role's id; the
-                    // catch below turns that into a closed state.
+                    // catch below closes the session and turns that into a closed state.
                     this.ActiveUser.SetActiveRole(
                         ActiveUser.Roles.FirstOrDefault(item => item.Id == ActiveSession.SecurityManager.SelectedRole.Id));
                     // A faulted session is force-closed through OnActiveSessionFaulted.
@@ -161,6 +164,8 @@ namespace PolynomEquipment
             }
             catch (Exception ex)
             {
+                this.ActiveSession?.Close();
+                this.ActiveSession = null;
                 this.State = PolynomConnectionState.Closed;
                 this.StateDescription = ex.Message;
                 this.ClientId = Guid.Empty;
@@ -228,6 +233,8 @@ namespace PolynomEquipment
             {
                 // Unlike Open(Guid), ClientId keeps the requested id here, and ActiveUser is not
                 // reset to the guest.
+                this.ActiveSession?.Close();
+                this.ActiveSession = null;
                 this.State = PolynomConnectionState.Closed;
                 this.StateDescription = ex.Message;
                 this.ClientId = clientId;
@@ -303,6 +310,8 @@ namespace PolynomEquipment
             }
             catch (Exception ex)
             {
+                this.ActiveSession?.Close();
+                this.ActiveSession = null;
                 this.State = PolynomConnectionState.Closed;
                 this.StateDescription = ex.Message;
                 this.ActiveUser = new GuestPolynomUser();

@@ -402,26 +402,31 @@ namespace PolynomEquipment
             }
 
             // The reference, catalog and group are each looked up by exact display name. If any
-            // one is missing, nothing is exported, yet the session is still deauthenticated.
-            var currentReference = PolynomConnection.Default.ActiveSession.Objects.AllReferences.FirstOrDefault(r => r.DisplayName == ReferenceName);
-            if (currentReference != null)
+            // one is missing, nothing is exported, yet the session is still deauthenticated,
+            // as it is when an export fails.
+            try
             {
-                var currentCatalog = currentReference.Catalogs.FirstOrDefault(c => c.DisplayName == CatalogName);
-                if (currentCatalog != null)
+                var currentReference = PolynomConnection.Default.ActiveSession.Objects.AllReferences.FirstOrDefault(r => r.DisplayName == ReferenceName);
+                if (currentReference != null)
                 {
-                    var firstGroup2 = currentCatalog.Groups.FirstOrDefault(g => g.DisplayName == Group1Name);
-                    if (firstGroup2 != null)
+                    var currentCatalog = currentReference.Catalogs.FirstOrDefault(c => c.DisplayName == CatalogName);
+                    if (currentCatalog != null)
                     {
-                        // The output root is the fixed Polynom directory constant; this entry
-                        // point takes no directory argument.
-                        var ddir = new Tools.DirectoryCreator(DefualtDirPolynom);
-                        AnalizeGroup(firstGroup2, ddir);
+                        var firstGroup2 = currentCatalog.Groups.FirstOrDefault(g => g.DisplayName == Group1Name);
+                        if (firstGroup2 != null)
+                        {
+                            // The output root is the fixed Polynom directory constant; this entry
+                            // point takes no directory argument.
+                            var ddir = new Tools.DirectoryCreator(DefualtDirPolynom);
+                            AnalizeGroup(firstGroup2, ddir);
+                        }
                     }
                 }
             }
-
-
-            AuthenticationManager.Deauthenticate();
+            finally
+            {
+                AuthenticationManager.Deauthenticate();
+            }
         }
         string IPolynomFuncs.SelectFromPolynom()
         {

@@ -38,6 +38,13 @@ namespace PolynomEquipment.Tests
         }
 
         [Fact]
+        public void ASystemSignInOfAnOSUserMissingFromTheDatabaseIsAnErrorAndNotACancel()
+        {
+            var error = Assert.Throws<AuthenticationException>(() => AuthenticationManager.SystemAutentificate());
+            Assert.Contains(Environment.UserName + " не найден", error.Message);
+        }
+
+        [Fact]
         public void UsersAndRolesListTheDatabaseWhileSignedInOnly()
         {
             Assert.Empty(AuthenticationManager.Users);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ElementImportExport.Models;
@@ -36,7 +37,11 @@ namespace PolynomEquipment.Tests
         [Fact]
         public void PartLibAnalizeExportWritesRowZeroOfEachClassWithGeometryRows()
         {
-            Console("", () => Funcs.PartLibAnalizeExport("out"));
+            // The sample catalogue writes the mass "6,2" with a comma, here read on a machine with a decimal point.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try { Console("", () => Funcs.PartLibAnalizeExport("out")); }
+            finally { CultureInfo.CurrentCulture = culture; }
 
             var folder = @"out\Стандартные изделия\Болты";
             Assert.Equal(new[] { "Болт ГОСТ 7798-70.xml" }, Directory.GetFiles(folder).Select(Path.GetFileName));
@@ -45,6 +50,7 @@ namespace PolynomEquipment.Tests
             Assert.Equal("@plOldPartLibLocation", part.Properties[0].Definition.Code);
             Property Get(string code) => part.Properties.Single(p => p.Definition.Code == code);
             Assert.Equal(6.0, ((DoubleValue)Get("@d").Value.ValueData).Value);
+            Assert.Equal(6.2, ((DoubleValue)Get("@m").Value.ValueData).Value);
             Assert.Equal("М6", Get("@thread").Value.ValueData);
             Assert.Equal(("Обозначение материала", "Сталь 35 ГОСТ 1050-2013"), (Get("@mat").Definition.Name, Get("@mat").Value.ValueData));
             Assert.Equal("", Get("@cover").Value.ValueData);
@@ -70,7 +76,7 @@ namespace PolynomEquipment.Tests
             Assert.Contains("DisplayName:Болт ГОСТ 7798-70", output);
             Assert.Contains("Designation=Болт М6-6gх20.58 ГОСТ 7798-70", output);
             Assert.Contains("DisplayName=Резьба Value=М6", output);
-            Assert.Contains("DisplayName=Масса DisplayValue=6.2", output);
+            Assert.Contains("DisplayName=Масса DisplayValue=6,2", output);
         }
 
         [Fact]

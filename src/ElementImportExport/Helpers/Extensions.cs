@@ -19,6 +19,7 @@ namespace ElementImportExport.Helpers
                 Name = element.Name,
                 Properties = element.Properties
                     .AsParallel()
+                    .AsOrdered()
                     .Where(w => w.Definition?.Code.StartsWith("@UniqueId") != true)
                     .Select(s => s.ToProperty())
                     .ToList()

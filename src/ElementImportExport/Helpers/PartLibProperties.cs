@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using ElementImportExport.Models;
 using PARTLibClient;
@@ -67,9 +68,9 @@ namespace ElementImportExport.Helpers
             {
                 try
                 {
-                    // double.Parse uses the current culture, so "12,5" and "12.5" may be
-                    // classified differently on different machines.
-                    double.Parse(value);
+                    // A comma is read as the decimal point, so "12,5" and "12.5" are the same
+                    // number on every machine.
+                    double.Parse(value.Replace(',', '.'), CultureInfo.InvariantCulture);
                     return ObjectType.Ccg;
                 }
                 catch (FormatException)
@@ -157,11 +158,11 @@ namespace ElementImportExport.Helpers
         private object getPropValue(PropertyType type, string value)
         {
             // Only reached for text that convertObjectType already parsed, so this Parse matches
-            // that check under the same culture.
+            // that check.
             if (type == PropertyType.DoublePropertyType)
                 return new DoubleValue()
                 {
-                    Value = double.Parse(value)
+                    Value = double.Parse(value.Replace(',', '.'), CultureInfo.InvariantCulture)
                 };
             else
                 return value;
