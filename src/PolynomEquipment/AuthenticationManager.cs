@@ -61,7 +61,7 @@ namespace PolynomEquipment
 
         #endregion Public Properties
 
-        #region Public methodss
+        #region Public methods
 
         /// <summary>
         /// Opens with the system account, then reads the connection state because the open call
@@ -161,6 +161,6 @@ namespace PolynomEquipment
                 throw new AuthenticationException(PolynomConnection.Default.StateDescription);
         }
 
-        #endregion Public methodss
+        #endregion Public methods
     }
 }

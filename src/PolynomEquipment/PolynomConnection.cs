@@ -217,15 +217,15 @@ namespace PolynomEquipment
                 // Picks the role by case-insensitive name, falling back to the role the server
                 // selected; if neither is found, no active role is set and IsAdministrator stays
                 // false.
-                var traget_role = ActiveUser.Roles
+                var target_role = ActiveUser.Roles
                                     .FirstOrDefault(item =>
                                         string.Compare(item.Name, role, StringComparison.CurrentCultureIgnoreCase) == 0);
-                if (traget_role == null)
-                    traget_role = ActiveUser.Roles
+                if (target_role == null)
+                    target_role = ActiveUser.Roles
                                     .FirstOrDefault(item =>
                                         item.Id == ActiveSession.SecurityManager.SelectedRole.Id);
-                if (traget_role != null)
-                    ActiveUser.SetActiveRole(traget_role);
+                if (target_role != null)
+                    ActiveUser.SetActiveRole(target_role);
 
                 this.ActiveSession.Faulted += OnActiveSessionFaulted;
             }

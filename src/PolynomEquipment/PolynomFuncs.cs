@@ -21,7 +21,7 @@ namespace PolynomEquipment
         const string DefualtDirPartlib = @"d:\Partlib";
         const string ReferenceName = "Стандартные изделия";
         const string CatalogName = "Стандартные изделия";
-        internal const string Group1Name = "Крепежные изделия";
+        internal const string GroupName = "Крепежные изделия";
         #endregion
 
         bool DebugMode = false;
@@ -105,7 +105,7 @@ namespace PolynomEquipment
             {
                 // In normal mode the sync starts from the fastening-elements folder looked up by
                 // its name constant.
-                var cg = commonData.FolderByID(Group1Name);
+                var cg = commonData.FolderByID(GroupName);
                 var ddir = new Tools.DirectoryCreator(DefualtDirPartlib);
                 SyncAnalizeFolder(cg, ddir);
             }
@@ -137,10 +137,8 @@ namespace PolynomEquipment
             for (int i = 0; i < parent.FolderCollection().Count(); i++)
             {
                 var x = parent.FolderCollection().Folder(i);
-                // Passing a DirectoryCreator where a string is expected relies on
-                // Tools.DirectoryCreator accepting the concatenated path string; the recursion
-                // builds the child path without creating it, so empty folders leave no directory
-                // behind.
+                // parentDir_ + name gives a new DirectoryCreator for the child path without
+                // creating it, so empty folders leave no directory behind.
                 AnalizeExportFolder(x, xdir_);
             }
             for (int i = 0; i < parent.ClassCollection().Count(); i++)
@@ -320,11 +318,11 @@ namespace PolynomEquipment
             {
                 try
                 {
-                    var element2 = element.ToElement();
+                    var polinomElement = element.ToElement();
                     var x = new XmlSerializer(typeof(ElementImportExport.Models.PolinomElement));
                     using (var writer = new FileStream(Path.Combine(filePath, fileName), FileMode.Create))
                     {
-                        x.Serialize(writer, element2);
+                        x.Serialize(writer, polinomElement);
                     }
 
                     return true;
@@ -412,13 +410,13 @@ namespace PolynomEquipment
                     var currentCatalog = currentReference.Catalogs.FirstOrDefault(c => c.DisplayName == CatalogName);
                     if (currentCatalog != null)
                     {
-                        var firstGroup2 = currentCatalog.Groups.FirstOrDefault(g => g.DisplayName == Group1Name);
-                        if (firstGroup2 != null)
+                        var currentGroup = currentCatalog.Groups.FirstOrDefault(g => g.DisplayName == GroupName);
+                        if (currentGroup != null)
                         {
                             // The output root is the fixed Polynom directory constant; this entry
                             // point takes no directory argument.
                             var ddir = new Tools.DirectoryCreator(DefualtDirPolynom);
-                            AnalizeGroup(firstGroup2, ddir);
+                            AnalizeGroup(currentGroup, ddir);
                         }
                     }
                 }

@@ -13,7 +13,7 @@ namespace PolynomEquipment
     /// </summary>
     internal sealed class RealPolynomUser : User
     {
-        #region Private fieldss
+        #region Private fields
 
         private readonly API.IUser _User;
 
@@ -22,7 +22,7 @@ namespace PolynomEquipment
         /// </summary>
         private static readonly Guid _AdministratorRoleId = new Guid(@"80A5D9AC-9618-45D3-A48A-D7EE7B426D8C");
 
-        #endregion Private fieldss
+        #endregion Private fields
 
         #region Internal Constructors
 

@@ -9,11 +9,11 @@ namespace PolynomEquipment
     /// </summary>
     public sealed class RealPolynomUserRole : UserRole
     {
-        #region Private fieldss
+        #region Private fields
 
         private readonly API.IRole _Role;
 
-        #endregion Private fieldss
+        #endregion Private fields
 
         #region Internal Constructors
 
