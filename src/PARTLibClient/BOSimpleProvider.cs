@@ -35,7 +35,6 @@ namespace PARTLibClient
 
 	public interface plClass
 	{
-		string plClassID();
 		string ParentFolderID();
 		string DisplayName();
 		string ClassDescription();

@@ -277,8 +277,6 @@ namespace PolynomEquipment
 
         private void AnalizeClassRestricted(PARTLibClient.plClass element, Tools.DirectoryCreator parentDir_)
         {
-            var p = element.ParentFolderID();
-            var id = element.plClassID();
             var dirname = element.DisplayName();
             var ss = dirname.Split(System.IO.Path.GetInvalidFileNameChars());
             dirname = string.Concat(ss);
@@ -465,8 +463,7 @@ namespace PolynomEquipment
                     // The location is resolved to a type and uid first, because GetObject looks
                     // objects up by that pair.
                     pl.GetObjectInfo(location, ref type, ref uid);
-                    var xret = pl.GetObject(type, uid, 0);
-                    ret = (IBOObject)xret;
+                    ret = (IBOObject)pl.GetObject(type, uid, 0);
                 }
                 finally
                 {

@@ -92,7 +92,6 @@ namespace ComServers
         readonly XElement x;
         public PartClass(XElement x) { this.x = x; }
 
-        public string plClassID() => x.A("Id");
         public string ParentFolderID() => x.Parent.A("Id");
         public string DisplayName() => x.A("Name");
         public string ClassDescription() => x.A("Description");

@@ -34,9 +34,7 @@ namespace ElementImportExport.Models
         /// </summary>
         public IPropertyValue SetValue(IPropertyDefinition propertyDefinition, IPropertyValueOwner propertyOwner, ISession session, IConcept concept = null)
         {
-            var type = Type;
-
-            switch (type)
+            switch (Type)
             {
                 // Двоичные значения
                 case PropertyType.BinaryType:
@@ -70,7 +68,7 @@ namespace ElementImportExport.Models
                     {
                         // ValueData must be a DoubleValue here; a plain number throws
                         // InvalidCastException.
-                        var doubleValue = ((DoubleValue)ValueData);
+                        var doubleValue = (DoubleValue)ValueData;
                         // A missing number falls back to 0, and a mode not listed falls through to
                         // return null. A null MeasureUnit passes null as the unit.
                         switch (doubleValue.Mode)
@@ -112,7 +110,7 @@ namespace ElementImportExport.Models
                             // Assign directly only when the text already matches an item of the
                             // enumeration.
                             if (definition.Items.Select(t => t.Value).Contains(ValueData.ToString())) // Элемент есть в определении
-                                return ((IEnumPropertyDefinition)propertyDefinition).AssignEnumPropertyValue(propertyOwner, concept, Convert.ToString(ValueData));
+                                return definition.AssignEnumPropertyValue(propertyOwner, concept, Convert.ToString(ValueData));
                         }
 
                         // Otherwise the text is first added as a new item so the assignment cannot
@@ -120,7 +118,7 @@ namespace ElementImportExport.Models
                         if (propertyDefinition is IEnumPropertyDefinition enumPropertyDefinition) // Элемента нет в определении
                         {
                             enumPropertyDefinition.AddItem(ValueData.ToString());
-                            return ((IEnumPropertyDefinition)propertyDefinition).AssignEnumPropertyValue(propertyOwner, concept, Convert.ToString(ValueData));
+                            return enumPropertyDefinition.AssignEnumPropertyValue(propertyOwner, concept, Convert.ToString(ValueData));
                         }
                     }
 
