@@ -52,10 +52,10 @@ namespace Tools
         /// </summary>
         public static DirectoryCreator operator +(DirectoryCreator c1, string c2)
         {
-            DirectoryCreator rhs = new DirectoryCreator(c1);
-            rhs.AppendDirectory(c2);
+            DirectoryCreator result = new DirectoryCreator(c1);
+            result.AppendDirectory(c2);
 
-            return rhs;
+            return result;
         }
     }
 }

@@ -176,9 +176,9 @@ namespace ElementImportExport.Helpers
                 return nameProperty;
         }
 
-        private ObjectType getObjectype(string nameProperty)
+        private ObjectType getObjectType(string nameProperty)
         {
-            var parametrs = new string[] { "диаметр", "длина", "размер", "шаг", "фаска", "масса", "высота" };
+            var parameters = new string[] { "диаметр", "длина", "размер", "шаг", "фаска", "масса", "высота" };
 
             var arrWords = nameProperty.Split(' ');
             int n = arrWords.Count();
@@ -187,7 +187,7 @@ namespace ElementImportExport.Helpers
                 arrWords[i] = arrWords[i].ToLower();
             }
 
-            if (arrWords.Intersect(parametrs).Any())
+            if (arrWords.Intersect(parameters).Any())
                 return ObjectType.Ccg;
             else
                 return ObjectType.Img;
